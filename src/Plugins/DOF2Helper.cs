@@ -39,21 +39,21 @@ namespace DOF2.Plugins
 		
 		public static int Crc32 (byte[] bytes)
 		{
-			ICSharpCode.SharpZipLib.Checksums.Crc32 crc32 = new ICSharpCode.SharpZipLib.Checksums.Crc32 ();
+			ICSharpCode.SharpZipLib.Checksum.Crc32 crc32 = new ICSharpCode.SharpZipLib.Checksum.Crc32 ();
 			crc32.Update (bytes);
 			return (int)crc32.Value;
 		}
 		
 		public static int Crc32 (string filepath)
 		{
-			ICSharpCode.SharpZipLib.Checksums.Crc32 crc32 = new ICSharpCode.SharpZipLib.Checksums.Crc32 ();
+			ICSharpCode.SharpZipLib.Checksum.Crc32 crc32 = new ICSharpCode.SharpZipLib.Checksum.Crc32 ();
 			using (FileStream fs = File.OpenRead (filepath)) {
 				int size = 8192;
 				int readedSize;
 				int totalSize = 0;
 				byte[] bytes = new byte[size];
 				while ((readedSize = fs.Read (bytes, 0, size)) > 0) {
-					crc32.Update (bytes, 0, readedSize);
+					crc32.Update (new ArraySegment<byte> (bytes, 0, readedSize));
 					totalSize += readedSize;
 				}
 			}

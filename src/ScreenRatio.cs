@@ -1,0 +1,10 @@
+namespace DOF2
+{
+	public enum ScreenRatio
+	{
+		NONE,
+		SMARTPHONE,
+		PHABLET,
+		TABLET
+	}
+}
