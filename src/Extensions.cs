@@ -77,7 +77,7 @@ namespace DOF2
 		
 		public static double ToDouble (this object obj)
 		{
-			return ToFloat (obj, 0f);
+			return ToDouble (obj, 0f);
 		}
 
 		public static double ToDouble (this object obj, float num)
