@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using DOF2.Plugins;
 using UnityEngine;
 using Xunit;
@@ -55,6 +58,45 @@ namespace DOF2.Tests
 				Environment.SetEnvironmentVariable ("PUSH_TOKEN", null);
 				Environment.SetEnvironmentVariable ("PHONE_NUMBER", null);
 			}
+		}
+
+		[Fact]
+		public void AuthCryptoRoundTripsThroughTheConnector ()
+		{
+			string text = "{\"id\":\"사용자\",\"pw\":\"비밀\"}";
+			byte[] encrypted = Plugin.EncryptForAuthorize (text);
+			Assert.NotEqual (Encoding.UTF8.GetBytes (text), encrypted);
+			Assert.Equal (text, Plugin.DecryptForAuthorize (encrypted));
+		}
+
+		[Fact]
+		public void AuthCryptoCoroutinesLeaveWhatThePlainCallsGive ()
+		{
+			string text = "코루틴 text";
+			IEnumerator encrypt = Plugin.EncryptForAuthorizeCoroutine (text);
+			while (encrypt.MoveNext ()) {
+			}
+			byte[] encrypted = Plugin.EncryptedBytes;
+			Assert.Equal (Plugin.EncryptForAuthorize (text), encrypted);
+			IEnumerator decrypt = Plugin.DecryptForAuthorizeCoroutine (encrypted);
+			while (decrypt.MoveNext ()) {
+			}
+			Assert.Equal (text, Plugin.DecryptedBytes);
+		}
+
+		[Fact]
+		public void InputThatDoesNotDecryptGivesNothing ()
+		{
+			Assert.Equal (string.Empty, Plugin.DecryptForAuthorize (new byte[] { 1, 2, 3, 4, 5 }));
+		}
+
+		[Fact]
+		public void HashPasswordGivesSha256Hex ()
+		{
+			string hash = Plugin.HashPassword ("password1");
+			Assert.Equal (Convert.ToHexString (SHA256.HashData (Encoding.UTF8.GetBytes ("password1"))), hash);
+			Assert.Equal (hash, Plugin.HashPassword ("password1"));
+			Assert.NotEqual (hash, Plugin.HashPassword ("password2"));
 		}
 	}
 }
