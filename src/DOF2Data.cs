@@ -35,10 +35,6 @@ namespace DOF2
 		private void Awake ()
 		{
 			DontDestroyOnLoad (this.gameObject);
-		}
-		
-		private void Start ()
-		{
 			SceneParams = new Dictionary<string, object> ();
 		}
 		
