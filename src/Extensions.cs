@@ -70,7 +70,7 @@ namespace DOF2
 			try {
 				return obj != null && !obj.ToString ().Equals (string.Empty) ? float.Parse (obj.ToString ()) : num;
 			} catch (FormatException) {
-				return 0f;
+				return num;
 			}
 		}
 		
@@ -96,7 +96,7 @@ namespace DOF2
 			try {
 				return obj != null && !obj.ToString ().Equals (string.Empty) ? ulong.Parse (obj.ToString ()) : num;
 			} catch (FormatException) {
-				return 0L;
+				return num;
 			}
 		}
 		

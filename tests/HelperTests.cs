@@ -51,11 +51,11 @@ namespace DOF2.Tests
 			Assert.Equal (0, ((object)"abc").ToInt ());
 			Assert.Equal (-1, ((object)null).ToInt (-1));
 			Assert.Equal (2.5f, ((object)"2.5").ToFloat ());
-			Assert.Equal (0f, ((object)"abc").ToFloat (9f));
+			Assert.Equal (9f, ((object)"abc").ToFloat (9f));
 			Assert.Equal (1.1, ((object)"1.1").ToDouble ());
 			Assert.Equal (2.0, ((object)null).ToDouble (2f));
 			Assert.Equal (18446744073709551615UL, ((object)"18446744073709551615").ToULong ());
-			Assert.Equal (0UL, ((object)"abc").ToULong (4));
+			Assert.Equal (4UL, ((object)"abc").ToULong (4));
 		}
 
 		[Fact]
