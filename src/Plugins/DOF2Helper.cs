@@ -98,48 +98,51 @@ namespace DOF2.Plugins
 		public static void Unzip (string targetPath, ZipInputStream zipStream)
 		{
 			ZipEntry entry;
-			while ((entry = zipStream.GetNextEntry ()) != null) {
-				string directoryName = Path.GetDirectoryName (entry.Name);
-				string filename = Path.GetFileName (entry.Name);
-				string targetDirectory = Path.Combine (targetPath, directoryName);
-				string targetFilename = Path.Combine (targetPath, entry.Name);
-				if (!IsInsideDirectory (targetPath, targetFilename)) {
-					continue;
-				}
-				if ((directoryName.Length > 0 && (directoryName.Contains ("__MACOSX") || directoryName.StartsWith ("."))) || (filename.Length > 0 && (filename.StartsWith (".") || filename.ToLower ().Contains ("thumbs.db") || filename.EndsWith (".meta")))) {
-					continue;
-				} else {
-					if (directoryName.Length > 0 && !Directory.Exists (targetDirectory)) {
-						#if DEVELOP
-						Log ("Make Dir: " + targetDirectory);
-						#endif
-						Directory.CreateDirectory (targetDirectory);
+			try {
+				while ((entry = zipStream.GetNextEntry ()) != null) {
+					string directoryName = Path.GetDirectoryName (entry.Name);
+					string filename = Path.GetFileName (entry.Name);
+					string targetDirectory = Path.Combine (targetPath, directoryName);
+					string targetFilename = Path.Combine (targetPath, entry.Name);
+					if (!IsInsideDirectory (targetPath, targetFilename)) {
+						continue;
 					}
+					if ((directoryName.Length > 0 && (directoryName.Contains ("__MACOSX") || directoryName.StartsWith ("."))) || (filename.Length > 0 && (filename.StartsWith (".") || filename.ToLower ().Contains ("thumbs.db") || filename.EndsWith (".meta")))) {
+						continue;
+					} else {
+						if (directoryName.Length > 0 && !Directory.Exists (targetDirectory)) {
+							#if DEVELOP
+							Log ("Make Dir: " + targetDirectory);
+							#endif
+							Directory.CreateDirectory (targetDirectory);
+						}
 				
-					if (File.Exists(targetFilename))
-						File.Delete(targetFilename);
+						if (File.Exists(targetFilename))
+							File.Delete(targetFilename);
 					
-					if (filename.Length > 0) {
-						#if DEVELOP
-						Log ("extract to " + targetFilename);
-						#endif
-						using (FileStream fileWriter = File.Create (targetFilename)) {
-							int size = int.MaxValue;
-							byte[] data = new byte[2048];
-							while (true) {
-								size = zipStream.Read (data, 0, data.Length);
-								if (size > 0) {
-									fileWriter.Write(data, 0, size);
-								} else {
-									break;
+						if (filename.Length > 0) {
+							#if DEVELOP
+							Log ("extract to " + targetFilename);
+							#endif
+							using (FileStream fileWriter = File.Create (targetFilename)) {
+								int size = int.MaxValue;
+								byte[] data = new byte[2048];
+								while (true) {
+									size = zipStream.Read (data, 0, data.Length);
+									if (size > 0) {
+										fileWriter.Write(data, 0, size);
+									} else {
+										break;
+									}
 								}
 							}
 						}
 					}
-				}
 				
+				}
+			} finally {
+				zipStream.Close ();
 			}
-			zipStream.Close ();
 		}
 		
 		private static bool IsInsideDirectory (string basePath, string path)
