@@ -23,9 +23,9 @@ namespace DOF2
 			return ToBool (obj, false);
 		}
 	
-		public static bool ToBool (this object obj, bool num)
+		public static bool ToBool (this object obj, bool defaultValue)
 		{
-			return obj != null && !obj.ToString ().Equals (string.Empty) ? bool.Parse (obj.ToString ()) : num;
+			return obj != null && !obj.ToString ().Equals (string.Empty) ? bool.Parse (obj.ToString ()) : defaultValue;
 		}
 		
 		
@@ -35,9 +35,9 @@ namespace DOF2
 		}
 	
 	
-		public static short ToShort (this object obj, short num)
+		public static short ToShort (this object obj, short defaultValue)
 		{
-			return obj != null && !obj.ToString ().Equals (string.Empty) ? short.Parse (obj.ToString ()) : num;
+			return obj != null && !obj.ToString ().Equals (string.Empty) ? short.Parse (obj.ToString ()) : defaultValue;
 		}
 		
 		public static int ToInt (this object obj)
@@ -45,10 +45,10 @@ namespace DOF2
 			return ToInt (obj, 0);
 		}
 
-		public static int ToInt (this object obj, int num)
+		public static int ToInt (this object obj, int defaultValue)
 		{
 			try {
-				return obj != null && !obj.ToString ().Equals (string.Empty) ? int.Parse (obj.ToString ()) : num;
+				return obj != null && !obj.ToString ().Equals (string.Empty) ? int.Parse (obj.ToString ()) : defaultValue;
 			} catch (FormatException) {
 				try {
 					Debug.Log ("FormatException: " + obj);
@@ -65,12 +65,12 @@ namespace DOF2
 			return ToFloat (obj, 0f);
 		}
 
-		public static float ToFloat (this object obj, float num)
+		public static float ToFloat (this object obj, float defaultValue)
 		{
 			try {
-				return obj != null && !obj.ToString ().Equals (string.Empty) ? float.Parse (obj.ToString ()) : num;
+				return obj != null && !obj.ToString ().Equals (string.Empty) ? float.Parse (obj.ToString ()) : defaultValue;
 			} catch (FormatException) {
-				return num;
+				return defaultValue;
 			}
 		}
 		
@@ -80,9 +80,9 @@ namespace DOF2
 			return ToDouble (obj, 0f);
 		}
 
-		public static double ToDouble (this object obj, float num)
+		public static double ToDouble (this object obj, float defaultValue)
 		{
-			return obj != null && !obj.ToString ().Equals (string.Empty) ? double.Parse (obj.ToString ()) : num;
+			return obj != null && !obj.ToString ().Equals (string.Empty) ? double.Parse (obj.ToString ()) : defaultValue;
 		}
 		
 		
@@ -91,12 +91,12 @@ namespace DOF2
 			return ToULong (obj, 0);
 		}
 
-		public static ulong ToULong (this object obj, ulong num)
+		public static ulong ToULong (this object obj, ulong defaultValue)
 		{
 			try {
-				return obj != null && !obj.ToString ().Equals (string.Empty) ? ulong.Parse (obj.ToString ()) : num;
+				return obj != null && !obj.ToString ().Equals (string.Empty) ? ulong.Parse (obj.ToString ()) : defaultValue;
 			} catch (FormatException) {
-				return num;
+				return defaultValue;
 			}
 		}
 		
