@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using UnityEngine;
-using DOF2.Plugins;
 using System.Security.Cryptography;
 using Pathfinding.Serialization.JsonFx;
 
@@ -50,11 +49,9 @@ namespace DOF2.Plugins
 			using (FileStream fs = File.OpenRead (filepath)) {
 				int size = 8192;
 				int readedSize;
-				int totalSize = 0;
 				byte[] bytes = new byte[size];
 				while ((readedSize = fs.Read (bytes, 0, size)) > 0) {
 					crc32.Update (new ArraySegment<byte> (bytes, 0, readedSize));
-					totalSize += readedSize;
 				}
 			}
 			return (int)crc32.Value;
@@ -207,9 +204,8 @@ namespace DOF2.Plugins
 			rm.IV = INITIALIZED_VECTOR;
 			try {
 				byte[] bytes = System.Text.Encoding.UTF8.GetBytes (original);
-				byte[] encrypted = new Byte[0];
 				System.Security.Cryptography.ICryptoTransform crypt = rm.CreateEncryptor ();
-				encrypted = crypt.TransformFinalBlock (bytes, 0, bytes.Length);
+				byte[] encrypted = crypt.TransformFinalBlock (bytes, 0, bytes.Length);
 				rm.Clear ();
 				return encrypted;
 			} catch (Exception e) {
@@ -231,9 +227,8 @@ namespace DOF2.Plugins
 			rm.Key = KEY;
 			rm.IV = INITIALIZED_VECTOR;
 			try {
-				byte[] original = new byte[0];
 				System.Security.Cryptography.ICryptoTransform crypt = rm.CreateDecryptor ();
-				original = crypt.TransformFinalBlock (encrypted, 0, encrypted.Length);
+				byte[] original = crypt.TransformFinalBlock (encrypted, 0, encrypted.Length);
 				rm.Clear ();
 				return System.Text.Encoding.UTF8.GetString (original);
 			} catch (Exception e) {
@@ -246,15 +241,12 @@ namespace DOF2.Plugins
 
 		public static DateTime DateTimeFromTimestamp (int timestamp)
 		{
-			System.DateTime tmp = new System.DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-			tmp = tmp.AddSeconds (timestamp);
-			return tmp;
+			return new System.DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds (timestamp);
 		}
 		
 		public static int TimestampFromDateTime (DateTime datetime)
 		{
-			int timestamp = (int)Math.Floor ((datetime - new System.DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
-			return timestamp;
+			return (int)Math.Floor ((datetime - new System.DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
 		}
 		
 		#region AssetBundles Path
@@ -287,8 +279,7 @@ namespace DOF2.Plugins
 		
 		public static string Locale {
 			get { 
-				string locale  = ConfigPlugin.Instance.GetLocale ();
-				return locale;
+				return ConfigPlugin.Instance.GetLocale ();
 			}
 		}
 
@@ -296,7 +287,7 @@ namespace DOF2.Plugins
 		public static ScreenRatio ScreenRatio {
 			get {
 				if (_screenratio == ScreenRatio.NONE) {
-					int screenratio = (int)((float)Screen.width / (float)Screen.height * 1000000f);
+					int screenratio = (int)((float)Screen.width / Screen.height * 1000000f);
 
 					Log (new StringBuilder ("Screen width: ").Append (Screen.width).Append (", height: ").Append (Screen.height).Append (", ratio: ").Append (screenratio).ToString ());
 					int wm = 1777777;
