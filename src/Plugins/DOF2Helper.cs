@@ -290,14 +290,14 @@ namespace DOF2.Plugins
 					int screenratio = (int)((float)Screen.width / Screen.height * 1000000f);
 
 					Log (new StringBuilder ("Screen width: ").Append (Screen.width).Append (", height: ").Append (Screen.height).Append (", ratio: ").Append (screenratio).ToString ());
-					int wm = 1777777;
-					int sn = 1333333;
-					int tw = 1500000;
-					int wm_diff = Math.Abs (screenratio - wm);
-					int sn_diff = Math.Abs (screenratio - sn);
-					int tw_diff = Math.Abs (screenratio - tw);
-					int diff_min = Math.Min (Math.Min (wm_diff, sn_diff), tw_diff);
-					_screenratio = diff_min == tw_diff ? ScreenRatio.TABLET : diff_min == sn_diff ? ScreenRatio.PHABLET : ScreenRatio.SMARTPHONE;
+					int ratio16x9 = 1777777;
+					int ratio4x3 = 1333333;
+					int ratio3x2 = 1500000;
+					int diff16x9 = Math.Abs (screenratio - ratio16x9);
+					int diff4x3 = Math.Abs (screenratio - ratio4x3);
+					int diff3x2 = Math.Abs (screenratio - ratio3x2);
+					int diff_min = Math.Min (Math.Min (diff16x9, diff4x3), diff3x2);
+					_screenratio = diff_min == diff3x2 ? ScreenRatio.TABLET : diff_min == diff4x3 ? ScreenRatio.PHABLET : ScreenRatio.SMARTPHONE;
 					Log ("ratio : " + _screenratio.ToString ());
 				}
 				return _screenratio;
