@@ -53,8 +53,7 @@ namespace DOF2.Plugins
 		#region get data
 		public string GetIdentifier ()
 		{
-			string identifier = PlayerPrefs.GetString ("DOF2_TOKEN", string.Empty);
-			return identifier;
+			return PlayerPrefs.GetString ("DOF2_TOKEN", string.Empty);
 		}
 		
 		public void SetIdentifier (string token)
@@ -183,9 +182,7 @@ namespace DOF2.Plugins
 			Marshal.FreeHGlobal (receive);
 			Marshal.FreeHGlobal (length);
 	
-			var hex = BitConverter.ToString (result).Replace ("-", String.Empty);
-	
-			return hex;
+			return BitConverter.ToString (result).Replace ("-", String.Empty);
 		}
 		
 
