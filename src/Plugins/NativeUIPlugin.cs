@@ -124,7 +124,7 @@ namespace DOF2.Plugins
 			}
 		}
 
-		public void OnIapFail(string tmp) {
+		public void OnIapFail(string message) {
 			if (IapFailCallback != null) {
 				IapFailCallback(string.Empty);
 			}
@@ -170,18 +170,18 @@ namespace DOF2.Plugins
 			}
 		}
 
-		public void onSignInChack(string temp)
+		public void onSignInChack(string result)
 		{
-			bool data = temp.Contains("true");
+			bool signedIn = result.Contains("true");
 			if (SignInChackCallback != null) {
-				SignInChackCallback(data);
+				SignInChackCallback(signedIn);
 			}
 		}
-		public void onIsSignInChack(string temp)
+		public void onIsSignInChack(string result)
 		{
-			bool data = temp.Contains("true");
+			bool signedIn = result.Contains("true");
 			if (IsSignInChackCallback != null) {
-				IsSignInChackCallback(data);
+				IsSignInChackCallback(signedIn);
 			}
 		}
 		public void OnBackPressed()
@@ -253,11 +253,11 @@ namespace DOF2.Plugins
 				pluginObject.Call("onReadyChackDirectPlay");
 			}
 		}
-		public void onReadyDirectPlay(string temp)
+		public void onReadyDirectPlay(string result)
 		{
-			bool data = temp.Contains("true");
+			bool ready = result.Contains("true");
 			if (IsDirectPlayChackCallback != null) {
-				IsDirectPlayChackCallback(data);
+				IsDirectPlayChackCallback(ready);
 			}
 		}
 		public void onShowDirectPlay()
@@ -287,14 +287,14 @@ namespace DOF2.Plugins
 			}
 		}
 		//Payment Type Start
-		public void getPaymentType(string temp)
+		public void getPaymentType(string paymentType)
 		{
-			if(!"".Equals(temp) && temp != null)
+			if(!"".Equals(paymentType) && paymentType != null)
 			{
-				temp = "google";
+				paymentType = "google";
 			}
 			if (PaymentTypeCallback != null) {
-				PaymentTypeCallback.Invoke (temp);
+				PaymentTypeCallback.Invoke (paymentType);
 			}
 		}
 		public void getPaymentType()
