@@ -137,7 +137,7 @@ namespace DOF2.Plugins
 			yield return null;
 		}
 		
-		private void EncryptForAuthorize2 ()
+		private void EncryptForAuthorizeOnThread ()
 		{
 			DOF2Helper.Log ("Start Encrypt for authorize");
 			EncryptedBytes = EncryptForAuthorize (DecryptedBytes);
@@ -147,7 +147,7 @@ namespace DOF2.Plugins
 		public IEnumerator DecryptForAuthorizeCoroutine (byte[] request)
 		{
 			EncryptedBytes = request;
-			System.Threading.Thread thread = new System.Threading.Thread (DecryptForAuthorize2);
+			System.Threading.Thread thread = new System.Threading.Thread (DecryptForAuthorizeOnThread);
 			thread.Start ();
 			while (thread.IsAlive) {
 				yield return 1;
@@ -156,7 +156,7 @@ namespace DOF2.Plugins
 			EncryptedBytes = null;
 		}
 		
-		private void DecryptForAuthorize2 ()
+		private void DecryptForAuthorizeOnThread ()
 		{
 			DOF2Helper.Log ("Start Encrypt for authorize");
 			DecryptedBytes = DecryptForAuthorize (EncryptedBytes);
